@@ -1,6 +1,8 @@
 using RallaLin.database;
 using RallaLin.library;
 using System;
+using System.Globalization;
+using System.Linq;
 using System.Xml.Serialization;
 using System.Data.Common;
 using System.Collections.Generic;
@@ -62,11 +64,12 @@ namespace MiraRia
         }
 
         /// <summary>
-        /// Appends to Prestations without clearing it, so calling this twice duplicates every line.
+        /// Replaces Prestations with the lines of the snapshot.
         /// </summary>
         public void LoadPrestations()
         {
             string CurrentSection = "Prestation";
+            this.Prestations.Clear();
 
             IniFile _iniFile = new IniFile();
             _iniFile.LoadFromString(GynDataUtil.BytesToString(this.fse_empreinte),
@@ -95,10 +98,37 @@ namespace MiraRia
             }
         }
 
+        /// <summary>
+        /// The snapshot's text with its Prestation section written from Prestations, each key
+        /// holding the lines' values joined by '+' in line order; other sections and keys stay.
+        /// </summary>
         public string SaveToString()
         {
-            // Always returns an empty string; no snapshot is written back.
-            return string.Empty;
+            string CurrentSection = "Prestation";
+
+            IniFile _iniFile = new IniFile();
+            _iniFile.LoadFromString(GynDataUtil.BytesToString(this.fse_empreinte),
+                                         encode: false);
+
+            _iniFile.SetKeyValue(CurrentSection, "Quantite", JoinPrestations(p => p.Quantite));
+            _iniFile.SetKeyValue(CurrentSection, "Code", JoinPrestations(p => p.Code));
+            _iniFile.SetKeyValue(CurrentSection, "Coefficient", JoinPrestations(p => p.Coefficient));
+            _iniFile.SetKeyValue(CurrentSection, "Montant_honoraires", JoinPrestations(p => p.Montant_honoraires));
+            _iniFile.SetKeyValue(CurrentSection, "Qualificatif_depense", JoinPrestations(p => p.Qualificatif_depense));
+            _iniFile.SetKeyValue(CurrentSection, "Code_CCAM", JoinPrestations(p => p.Code_CCAM));
+            _iniFile.SetKeyValue(CurrentSection, "Modificateurs_CCAM", JoinPrestations(p => p.Modificateurs_CCAM));
+            _iniFile.SetKeyValue(CurrentSection, "Code_suppl_CCAM", JoinPrestations(p => p.Code_suppl_CCAM));
+            _iniFile.SetKeyValue(CurrentSection, "Code_affine", JoinPrestations(p => p.Code_affine));
+
+            return _iniFile.SaveToString();
+        }
+
+        /// <summary>
+        /// Decimals are written with a dot, which LibString.ToDecimal reads back exactly.
+        /// </summary>
+        private string JoinPrestations(Func<PrestationItem, object> value)
+        {
+            return string.Join("+", this.Prestations.Select(p => Convert.ToString(value(p), CultureInfo.InvariantCulture)));
         }
 
         /// <summary>

@@ -829,7 +829,7 @@ namespace RallaLin.database
 FROM RDB$INDICES  AS {1}
 WHERE RDB$RELATION_NAME='{0}'
 AND RDB$INDEX_NAME='{1}'
-AND RDB$UNIQUE_FLAG IS NULL
+AND (RDB$UNIQUE_FLAG IS NULL OR RDB$UNIQUE_FLAG = 0)
 AND RDB$FOREIGN_KEY IS NULL;", tableName, indexName);
                     return LookUpString(query, indexName, pTransaction).ToLower() == indexName.ToLower();
                     

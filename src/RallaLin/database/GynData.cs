@@ -171,9 +171,9 @@ namespace RallaLin.database
 		
 				
 		/// <summary>
-		/// Gives each mapped property a value the insert and update builders recognise as empty:
-		/// DateTime.MinValue is written as SQL null. Any unlisted property type throws, so a new
-		/// column type must be added here and in loadFromReader.
+		/// Gives each mapped property a value of its own type that the insert and update builders
+		/// recognise as empty: DateTime.MinValue is written as SQL null. Any unlisted property type
+		/// throws, so a new column type must be added here and in loadFromReader.
 		/// </summary>
 		protected virtual void InitDefaultValue()
 		{
@@ -182,14 +182,15 @@ namespace RallaLin.database
 			foreach (PropertyInfo prop in this.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public)) {
 				if (!prop.GetCustomAttributes(false).Any(a=>a is XmlIgnoreAttribute)) {
 					try {
-						if (prop.PropertyType == typeof(string) ||
-						    prop.PropertyType == typeof(char)){
+						if (prop.PropertyType == typeof(string)){
 							prop.SetValue(this,string.Empty,null);
+						} else if (prop.PropertyType == typeof(char)){
+							prop.SetValue(this,'\0',null);
 						} else if (prop.PropertyType == typeof(byte[])){
 							prop.SetValue(this,new byte[0],null);
 						} else if (prop.PropertyType == typeof(Int16) ||
 						           prop.PropertyType == typeof(short)){
-							prop.SetValue(this,0,null);
+							prop.SetValue(this,(short)0,null);
 						} else if (prop.PropertyType == typeof(Int32) ||
 						           prop.PropertyType == typeof(int)){
 							prop.SetValue(this,0,null);
@@ -289,8 +290,7 @@ namespace RallaLin.database
 		
 		/// <summary>
 		/// Only columns that GynDataUtil.CanRead accepts for a property are read; other properties
-		/// keep their current values. A char property is given a string from the reader, so
-		/// SetValue throws.
+		/// keep their current values.
 		/// </summary>
 		public virtual bool loadFromReader(DbDataReader reader, Dictionary<string,int> fields)
 		{
@@ -300,9 +300,10 @@ namespace RallaLin.database
 				foreach(var prop in this.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public)) {
 					if (!prop.GetCustomAttributes(false).Any(a=>a is XmlIgnoreAttribute) &&
                          GynDataUtil.CanRead(fields, reader, prop.Name)) {
-						if (prop.PropertyType == typeof(string) ||
-						    prop.PropertyType == typeof(char)){
+						if (prop.PropertyType == typeof(string)){
 							prop.SetValue(this,reader.GetString(fields[prop.Name]),null);
+						} else if (prop.PropertyType == typeof(char)){
+							prop.SetValue(this,reader.GetChar(fields[prop.Name]),null);
 						} else if (prop.PropertyType == typeof(byte[])) {
 							if (reader.GetFieldType(fields[prop.Name]) == typeof(byte[])) {
 								prop.SetValue(this,reader.GetValue(fields[prop.Name]),null);
@@ -311,20 +312,18 @@ namespace RallaLin.database
 								prop.SetValue(this,GynDataUtil.StringToBytes(reader.GetString(fields[prop.Name])),null);
 							}
 						} else if (prop.PropertyType == typeof(Int32) || 
-						           prop.PropertyType == typeof(int) || 
-						           prop.PropertyType == typeof(Int16) ||
-						           prop.PropertyType == typeof(short)){
-							// GetInt32 is used for short properties too, so the boxed int does not
-							// convert to Int16 and SetValue throws.
+						           prop.PropertyType == typeof(int)){
 							prop.SetValue(this,reader.GetInt32(fields[prop.Name]),null);
+						} else if (prop.PropertyType == typeof(Int16) ||
+						           prop.PropertyType == typeof(short)){
+							prop.SetValue(this,reader.GetInt16(fields[prop.Name]),null);
 						} else if (prop.PropertyType == typeof(Double) ||
 						           prop.PropertyType == typeof(double)){
 							prop.SetValue(this,reader.GetDouble(fields[prop.Name]),null);
 						} else if (prop.PropertyType == typeof(Single) ||
-						           prop.PropertyType == typeof(float) ||
-						          prop.PropertyType == typeof(decimal)){
-							// GetDecimal is used for float properties too, so the boxed decimal
-							// does not convert to Single and SetValue throws.
+						           prop.PropertyType == typeof(float)){
+							prop.SetValue(this,reader.GetFloat(fields[prop.Name]),null);
+						} else if (prop.PropertyType == typeof(decimal)){
 							prop.SetValue(this,reader.GetDecimal(fields[prop.Name]),null);
 						} else if (prop.PropertyType == typeof(DateTime)){
 							prop.SetValue(this,reader.GetDateTime(fields[prop.Name]),null);
@@ -572,7 +571,7 @@ namespace RallaLin.database
 							// Reuses the same command on the same connection and transaction so
 							// LAST_INSERT_ID returns the id of this insert.
 							sqlCmd.CommandText = "SELECT LAST_INSERT_ID()";
-							this.pkid = (int)(long)sqlCmd.ExecuteScalar();
+							this.pkid = Convert.ToInt32(sqlCmd.ExecuteScalar());
 						} else if (this.cnx.DatabaseProvider == "FirebirdSql.Data.FirebirdClient") {
 							// pkid already computed
 							sqlCmd.ExecuteNonQuery();
