@@ -15,12 +15,14 @@ namespace RallaLin.Tests
         public void Open_transactions_and_a_wrong_password(string server)
         {
             var cnx = Db.Open(server);
+            cnx.SetIdentityInsert("GLB_GROUPE", true);
             var transac = cnx.BeginTransaction();
             cnx.ExecuteNonQuery("insert into GLB_GROUPE (code_groupe, lib_groupe) values (9001, 'annulé')", transac);
             transac.Rollback();
             transac = cnx.BeginTransaction();
             cnx.ExecuteNonQuery("insert into GLB_GROUPE (code_groupe, lib_groupe) values (9002, 'validé')", transac);
             transac.Commit();
+            cnx.SetIdentityInsert("GLB_GROUPE", false);
 
             Assert.Equal(0, cnx.LookUpNumeric(null, "select count(*) from GLB_GROUPE where code_groupe = 9001"));
             Assert.Equal(1, cnx.LookUpNumeric(null, "select count(*) from GLB_GROUPE where code_groupe = 9002"));
@@ -39,16 +41,18 @@ namespace RallaLin.Tests
         public void Sql_runs_and_returns_the_rows_values()
         {
             var cnx = Db.Open("mysql");
-            Assert.Equal(2, cnx.ExecuteNonQuery("insert into GLB_GROUPE (code_groupe, lib_groupe, ordre) values (9101, 'Alpha', 7), (9102, 'Beta', 8)", null));
+            var transac = cnx.BeginTransaction();
+            Assert.Equal(2, cnx.ExecuteNonQuery("insert into GLB_GROUPE (code_groupe, lib_groupe, ordre) values (9101, 'Alpha', 7), (9102, 'Beta', 8)", transac));
 
-            using (var reader = cnx.ExecuteQuery("select lib_groupe from GLB_GROUPE where code_groupe = 9101", null)) {
+            using (var reader = cnx.ExecuteQuery("select lib_groupe from GLB_GROUPE where code_groupe = 9101", transac)) {
                 Assert.True(reader.Read());
                 Assert.Equal("Alpha", reader.GetString(0));
             }
-            using (var reader = cnx.ExecuteQuery(cnx.CreateCommand("select lib_groupe from GLB_GROUPE where code_groupe = 9102"), null)) {
+            using (var reader = cnx.ExecuteQuery(cnx.CreateCommand("select lib_groupe from GLB_GROUPE where code_groupe = 9102"), transac)) {
                 Assert.True(reader.Read());
                 Assert.Equal("Beta", reader.GetString(0));
             }
+            transac.Commit();
             Assert.Equal(8, Convert.ToInt32(cnx.ExecuteScalar(cnx.CreateCommand("select ordre from GLB_GROUPE where code_groupe = 9102"))));
             DbDataReader dataReader;
             Assert.True(cnx.OpenDataReader("select ordre from GLB_GROUPE where code_groupe = 9101", out dataReader));
@@ -73,10 +77,12 @@ namespace RallaLin.Tests
             table.Rows.Add(row);
         }
 
-        [Fact]
-        public void Record_sets_write_changed_and_new_rows_back()
+        [Theory]
+        [InlineData("mysql")]
+        [InlineData("firebird")]
+        public void Record_sets_write_changed_and_new_rows_back(string server)
         {
-            var cnx = Db.Open("mysql");
+            var cnx = Db.Open(server);
             cnx.ExecuteNonQuery("insert into GLB_GROUPE (code_groupe, lib_groupe) values (9201, 'avant')", null);
             const string query = "select * from GLB_GROUPE where code_groupe > 9200 order by code_groupe";
             DbDataAdapter adapter;
@@ -121,6 +127,7 @@ namespace RallaLin.Tests
 
             Assert.Equal(9301, cnx.LookUpNumeric(null, "select code_groupe from GLB_GROUPE where lib_groupe = " + cnx.SqlString(libelle)));
             Assert.Equal(2, cnx.LookUpNumeric(null, "select count(*) from GLB_GROUPE where code_groupe > 9300 and " + cnx.SqlLike("lib_groupe", "L'ÉT")));
+            Assert.Equal(1, cnx.LookUpNumeric(null, "select count(*) from GLB_GROUPE where code_groupe > 9300 and lib_groupe like 'L" + cnx.JockerSingle + "té'"));
             Assert.Equal(9301, cnx.LookUpNumeric(null, "select id from FSE_FACTURE_TYPE where date_acte = " + cnx.SqlDateTime(acte)));
             Assert.Equal(9302, cnx.LookUpNumeric(null, "select id from FSE_FACTURE_TYPE where id > 9300 and date_acte >= " + cnx.SqlDate(acte.AddDays(1))));
 

@@ -34,7 +34,9 @@ namespace RallaLin.Tests
             Assert.Equal(".config", LibFileDir.fileName("/home/.config", false));
             Assert.Equal(".gz", LibFileDir.fileExtension(@"C:\fse\acte.tar.gz"));
             Assert.Equal("gz", LibFileDir.fileExtension("acte.tar.gz", false));
+            Assert.Equal(string.Empty, LibFileDir.fileExtension("/fse.d/acte"));
             Assert.Equal(@"C:\fse\", LibFileDir.fileDirectory(@"C:\fse\acte.tar.gz"));
+            Assert.Equal(@"C:\acte\", LibFileDir.fileDirectory(@"C:\acte\acte"));
             Assert.Equal(@"C:\fse\", LibFileDir.AppendBackSlash(@"C:\fse"));
             Assert.Equal(@"C:\fse\", LibFileDir.AppendBackSlash(@"C:\fse\"));
 
@@ -43,6 +45,12 @@ namespace RallaLin.Tests
             LibFileDir.AppendBackSlash(ref empty);
             Assert.Equal(@"C:\fse\", folder);
             Assert.Equal(string.Empty, empty);
+        }
+
+        [Fact]
+        public void StringUtil_BaseToStr_pads_with_leading_zeros()
+        {
+            Assert.Equal("0031", StringUtil.BaseToStr(100, StringUtil.STR_BASE, 4));
         }
 
         [Fact]

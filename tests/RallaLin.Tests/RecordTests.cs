@@ -1,5 +1,6 @@
 using System;
 using MiraRia;
+using RallaLin;
 using RallaLin.database;
 using Xunit;
 
@@ -67,6 +68,17 @@ namespace RallaLin.Tests
             cnx.ExecuteNonQuery("delete from GLB_MEDECIN where code_medecin = 9401", null);
             Assert.True(groupe.alloToDeleteFromDB(null));
             groupe.deleteFromDB(null);
+        }
+
+        [Fact]
+        public void A_new_record_is_inserted_under_another_provider()
+        {
+            var cnx = Db.Open("mysql");
+            cnx.DatabaseProvider = "MySqlConnector";
+            var groupe = new GLB_GROUPE(cnx) { code_groupe = 9501, lib_groupe = "Autre", recordState = RecordState.Added };
+            Assert.True(groupe.saveToDB(null));
+            Assert.Equal(1, cnx.LookUpNumeric(null, "select count(*) from GLB_GROUPE where code_groupe = 9501"));
+            cnx.ExecuteNonQuery("delete from GLB_GROUPE where code_groupe = 9501", null);
         }
 
         [GynTable("T_TYPES", "id", true)]

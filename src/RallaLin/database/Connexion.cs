@@ -66,7 +66,7 @@ namespace RallaLin.database
                 switch (DatabaseProvider)
                 {
                     case Connexion.firebird:
-                        return "?";
+                        return "_";
                     case Connexion.mysql:
                         return "_";
                     default:
@@ -463,6 +463,7 @@ namespace RallaLin.database
                 catch (Exception ex)
                 {
                     this.lastError = ex.Message;
+                    return false;
                 }
             }
             return true;
@@ -489,6 +490,7 @@ namespace RallaLin.database
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                this.lastError = e.Message;
                 return 0;
             }
 
@@ -515,23 +517,25 @@ namespace RallaLin.database
 
                 try
                 {
-                    DbDataReader vDataReader = vDataCommand.ExecuteReader();
-
-                    if (vDataReader.Read())
+                    using (DbDataReader vDataReader = vDataCommand.ExecuteReader())
                     {
-                        int.TryParse(vDataReader.GetValue(0).ToString(), out result);
+                        if (vDataReader.Read())
+                        {
+                            int.TryParse(vDataReader.GetValue(0).ToString(), out result);
 
+                        }
+                        vDataReader.Close();
                     }
-                    vDataReader.Close();
 
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     retry++;
                     if (retry < 5 && this.gynCnx.State != ConnectionState.Open)
                     {
                         continue;
                     }
+                    this.lastError = ex.Message;
                     return 0;
                 }
                 break;
@@ -609,7 +613,7 @@ namespace RallaLin.database
 
                 try
                 {
-                    vDataReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+                    vDataReader = cmd.ExecuteReader(transac == null ? CommandBehavior.CloseConnection : CommandBehavior.Default);
 
                 }
                 catch (Exception ex)
@@ -722,7 +726,7 @@ namespace RallaLin.database
                         continue;
                     }
                     this.lastError = ex.Message;
-                    return 0;
+                    return null;
                 }
                 break;
             }
@@ -734,6 +738,7 @@ namespace RallaLin.database
         {
             using (DbDataReader reader = this.ExecuteQuery(cmd))
             {
+                if (reader == null) throw new Exception(this.lastError);
                 List<TEntity> entities = new List<TEntity>();
                 while (reader.Read())
                 {
@@ -768,6 +773,8 @@ namespace RallaLin.database
         }
         public void SetIdentityInsert(string tableName, bool enable)
         {
+            // MySQL and Firebird take a key given in an insert as it is.
+            if (DatabaseProvider == Connexion.mysql || DatabaseProvider == Connexion.firebird) return;
             var cmd = this.Factory.CreateCommand();
             cmd.Connection = gynCnx;
             cmd.CommandText = string.Format("set IDENTITY_INSERT {0} {1}", tableName, enable ? "on" : "off");
@@ -795,9 +802,9 @@ namespace RallaLin.database
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                this.lastError = ex.Message;
             }
             return result;
         }
@@ -886,10 +893,10 @@ AND RDB$FOREIGN_KEY IS NULL;", tableName, indexName);
             switch (DatabaseProvider)
             {
                 case Connexion.firebird:
-                    query = "SELECT DISTINCT RDB$RELATION_NAME FROM RDB$RELATION_FIELDS where RDB$RELATION_NAME like '%_%' and not RDB$RELATION_NAME like '%$%'";
+                    query = "SELECT DISTINCT RDB$RELATION_NAME FROM RDB$RELATION_FIELDS where RDB$RELATION_NAME like '%\\_%' escape '\\' and not RDB$RELATION_NAME like '%$%'";
                     break;
                 case Connexion.mysql:
-                    query = "SHOW TABLES LIKE '%_%' ";
+                    query = "SHOW TABLES LIKE '%\\_%' ";
                     break;
                 default:
                     

@@ -563,8 +563,6 @@ namespace RallaLin.database
 					sql += sql2 + ")";
 					
 					sqlCmd.CommandText = string.Format(sql,dataTable.TableName,dataTable.KeyName);		
-					// For any other provider a new row's statement is never run, yet the record is
-					// still marked Unchanged and true is returned.
 					if (this.pkid == 0 || this.recordState == RecordState.Added) {
 						if (this.cnx.DatabaseProvider == "Devart.Data.MySql") {
 							sqlCmd.ExecuteNonQuery();
@@ -572,8 +570,8 @@ namespace RallaLin.database
 							// LAST_INSERT_ID returns the id of this insert.
 							sqlCmd.CommandText = "SELECT LAST_INSERT_ID()";
 							this.pkid = Convert.ToInt32(sqlCmd.ExecuteScalar());
-						} else if (this.cnx.DatabaseProvider == "FirebirdSql.Data.FirebirdClient") {
-							// pkid already computed
+						} else {
+							// pkid already computed, or given by the caller for any other provider
 							sqlCmd.ExecuteNonQuery();
 						}
 					} else {

@@ -53,7 +53,7 @@ namespace RallaLin.library {
             }
 
             if (Digits != 0) {
-                s = s.PadRight(Digits, Key[1]);
+                s = s.PadLeft(Digits, Key[0]);
             }
 
             return s;
@@ -138,6 +138,16 @@ int iAttribute);
 
         [DllImport("kernel32.dll")]
 
+        public static extern int _lopen(string lpPathName, 
+
+int iReadWrite);
+
+        // Opens an existing file For Testing, read and write
+
+
+
+        [DllImport("kernel32.dll")]
+
         public static extern int UnlockFile(int hFile, 
 
 int dwFileOffsetLow, 
@@ -213,10 +223,13 @@ int nNumberOfbytesToUnlockHigh);
 
             string s = string.Empty;
 
-            // Reading stops at the last dot or separator, so "a.tar.gz" gives ".gz".
+            // Reading stops at the last dot or separator, so "a.tar.gz" gives ".gz" and a name
+            // without a dot gives an empty string.
             foreach (char c in fileName.ToCharArray().Reverse()) {
 
-                if (c == '\\' || c == '/' || c == '.') {
+                if (c == '.') {
+                    return (includeDot ? "." : string.Empty) + s;
+                } else if (c == '\\' || c == '/') {
                     break;
                 } else {
 
@@ -224,7 +237,7 @@ int nNumberOfbytesToUnlockHigh);
                 }
             }
 
-            return (includeDot ? "." : string.Empty) + s;
+            return string.Empty;
         }
 
 
@@ -298,13 +311,13 @@ int nNumberOfbytesToUnlockHigh);
 
         public static string fileDirectory(string fullFileName) {
 
-            return fullFileName.Replace(fileName(fullFileName, true), string.Empty);
+            return fullFileName.Substring(0, fullFileName.Length - fileName(fullFileName, true).Length);
         }
 
 
 
         /// <summary>
-        /// If _lcreat cannot open the file, the handle is invalid, LockFile returns zero, and the
+        /// If _lopen cannot open the file, the handle is invalid, LockFile returns zero, and the
         /// file is reported as locked. The test locks one byte at offset 1.
         /// </summary>
         public static bool fileIsLocked(string fileName) {
@@ -313,7 +326,7 @@ int nNumberOfbytesToUnlockHigh);
 
             //Create a variable For Testing the file.
 
-            int handle = _lcreat(fileName, 0);
+            int handle = _lopen(fileName, 2);
 
             //Try to lock the file.
 
