@@ -492,7 +492,7 @@ namespace RallaLin.database
 				// generator must exist for every table.
 				if (!forceId) {
 					if (this.pkid == 0 || this.recordState == RecordState.Added) {
-						if (this.cnx.DatabaseProvider == "FirebirdSql.Data.FirebirdClient") {
+						if (this.cnx.DatabaseProvider == Connexion.firebird) {
 							using(DbCommand firebirdCmd = cnx.CreateCommand()) {
 								firebirdCmd.Connection = this.cnx.gynCnx;
 								firebirdCmd.Transaction = transac;
@@ -513,7 +513,7 @@ namespace RallaLin.database
 					foreach (PropertyInfo prop in this.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public)) {
 						if (!prop.GetCustomAttributes(false).Any(a=>a is XmlIgnoreAttribute)) {
 							// hack mysql autoincrement
-							if (prop.Name == dataTable.KeyName && this.cnx.DatabaseProvider == "Devart.Data.MySql" && (this.pkid == 0 || this.recordState == RecordState.Added)) {
+							if (prop.Name == dataTable.KeyName && this.cnx.DatabaseProvider == Connexion.mysql && (this.pkid == 0 || this.recordState == RecordState.Added)) {
 								// nothing
 							} else {
 								// Null properties are dropped from both the column and value
@@ -564,7 +564,7 @@ namespace RallaLin.database
 					
 					sqlCmd.CommandText = string.Format(sql,dataTable.TableName,dataTable.KeyName);		
 					if (this.pkid == 0 || this.recordState == RecordState.Added) {
-						if (this.cnx.DatabaseProvider == "Devart.Data.MySql") {
+						if (this.cnx.DatabaseProvider == Connexion.mysql) {
 							sqlCmd.ExecuteNonQuery();
 							// Reuses the same command on the same connection and transaction so
 							// LAST_INSERT_ID returns the id of this insert.
