@@ -548,8 +548,7 @@ namespace RallaLin.database
         /// <returns></returns>
         public DbCommand CreateCommand()
         {
-            DbCommand nDbCommand = Factory.CreateCommand();
-            return nDbCommand;
+            return Factory.CreateCommand();
         }
         /// <summary>
         /// renvoi une commande partially initialisé (Provider, Connéction,Database) pour la connexion courante
@@ -683,7 +682,6 @@ namespace RallaLin.database
                 cmd.Transaction = transac;
                 cmd.Connection = this.gynCnx;
             
-                cmd.Transaction = transac;
                 try
                 {
                     result = cmd.ExecuteNonQuery();

@@ -29,13 +29,11 @@ namespace RallaLin.library {
 
         public static string BaseToStr(int Value, string Key, byte Digits = 0) {
 
-            int i = 0;
+            int i = Key.Length;
 
             int num = 0;
 
             string s = string.Empty;
-
-            i = Key.Length;
 
             if (i == 0) {
                 return string.Empty;
@@ -259,7 +257,7 @@ int nNumberOfbytesToUnlockHigh);
 
             if (!folderName.EndsWith("\\")) {
 
-                return folderName = folderName + "\\";
+                return folderName + "\\";
             } else {
 
                 return folderName;
@@ -322,7 +320,7 @@ int nNumberOfbytesToUnlockHigh);
         /// </summary>
         public static bool fileIsLocked(string fileName) {
 
-            bool f = false;
+            bool locked = false;
 
             //Create a variable For Testing the file.
 
@@ -339,12 +337,12 @@ int nNumberOfbytesToUnlockHigh);
 
                 //Otherwise report its already opened
 
-                f = true;
+                locked = true;
             }
 
             _lclose(handle);
 
-            return f;
+            return locked;
         }
 
         public static string AssemblyDirectory {
